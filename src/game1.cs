@@ -68,6 +68,8 @@ namespace MojaPierwszaGraXNA
         private Kwadryka dysk;
         private Kwadryka kolo;
         private Kwadryka sfera;
+        // czy spacja była wciśnięta w poprzedniej klatce: pełny ekran przełącza tylko jej wciśnięcie
+        private bool spacjaWcisnieta = false;
 
         /// <summary>
         /// LoadContent będzie wołane raz na początku gry - kiedy wszystkie niezbędne
@@ -129,7 +131,8 @@ namespace MojaPierwszaGraXNA
             if (Keyboard.GetState().IsKeyDown(Keys.Escape)) Exit();
 
             // sterowanie klawiaturą
-            if (Keyboard.GetState().IsKeyDown(Keys.Space)) graphics.ToggleFullScreen();
+            if (Keyboard.GetState().IsKeyDown(Keys.Space) && !spacjaWcisnieta) graphics.ToggleFullScreen();
+            spacjaWcisnieta = Keyboard.GetState().IsKeyDown(Keys.Space);
 
             // Obrót kwadryki wokół osi x
             if (Keyboard.GetState().IsKeyDown(Keys.Up)) World *= Matrix.CreateRotationX(-0.01f);

@@ -72,7 +72,7 @@ namespace MojaPierwszaGraXNA.Tests
         }
 
         [Fact]
-        public void SpacjaPrzelaczaPelnyEkran()
+        public void SpacjaPrzytrzymanaPrzelaczaPelnyEkranRaz()
         {
             bool przed = false, po = false;
             GraTestowa.Uruchom(g =>
@@ -82,8 +82,9 @@ namespace MojaPierwszaGraXNA.Tests
                     przed = g.Urzadzenie.IsFullScreen;
                     GraTestowa.Klawisz(Keys.Space, true);
                 }
-                if (g.Klatka == 2) GraTestowa.Klawisz(Keys.Space, false);
-                if (g.Klatka == 3)
+                // spacja wciśnięta przez cztery klatki, od 2. do 5.
+                if (g.Klatka == 5) GraTestowa.Klawisz(Keys.Space, false);
+                if (g.Klatka == 6)
                 {
                     po = g.Urzadzenie.IsFullScreen;
                     g.Exit();
