@@ -32,7 +32,7 @@ namespace MojaPierwszaGraXNA
         /// Holds 2 × sections, the vertex count of one strip. Rysuj uses it as each strip's start
         /// stride in the buffer and, less 2, as its triangle count.
         /// </summary>
-        private int iloscTrojkatowWPasmie;
+        private int iloscWerteksowWPasmie;
         /// <summary>
         /// Stays 1 for every shape built by StworzKwadryke; only the sphere has more strips.
         /// </summary>
@@ -45,9 +45,9 @@ namespace MojaPierwszaGraXNA
         private static VertexPositionNormalTextureTangentBinormal[] BudujTabliceWerteksowScietegoStozka(float promienDolny, float promienGorny, 
             float polozeniePodstawy, float wysokosc, int iloscSekcji, Color kolor)
         {
-            int iloscWerteksw = 2 * iloscSekcji;
+            int iloscWerteksow = 2 * iloscSekcji;
             VertexPositionNormalTextureTangentBinormal[] tablicaWerteksow =
-                new VertexPositionNormalTextureTangentBinormal[iloscWerteksw];
+                new VertexPositionNormalTextureTangentBinormal[iloscWerteksow];
             // Step is 2π/(n − 1), so section n − 1 lands on 2π and repeats the first column's
             // position, closing the strip with u reaching 1. n must be at least 2. With n = 100
             // the step is about 0.0635 rad and the strip has 200 vertices.
@@ -61,9 +61,9 @@ namespace MojaPierwszaGraXNA
                     polozeniePodstawy * Vector3.UnitZ );
                 tablicaWerteksow[2 * i + 1].Position = ( promienGorny * wektorKierunkowyPromienia +
                     (polozeniePodstawy + wysokosc) * Vector3.UnitZ );
-                float tempA = promienDolny - promienGorny;
-                float wypadkowaSkladowyR = (float)Math.Sqrt(tempA * tempA + wysokosc * wysokosc);
-                float skladowaR = (promienDolny - promienGorny) / wypadkowaSkladowyR;
+                float roznicaPromieni = promienDolny - promienGorny;
+                float wypadkowaSkladowyR = (float)Math.Sqrt(roznicaPromieni * roznicaPromieni + wysokosc * wysokosc);
+                float skladowaR = roznicaPromieni / wypadkowaSkladowyR;
                 // Slant normal from the side's profile: radial part h/L, z part (rDolny −
                 // rGorny)/L, with L = √((rDolny − rGorny)² + h²). A cone of radius 0.75 and height
                 // 1 gives L = 1.25, radial 0.8, z 0.6. Equal radii with zero height make L zero
@@ -94,7 +94,7 @@ namespace MojaPierwszaGraXNA
         {
             Kwadryka kwadryka = new Kwadryka();
             kwadryka.gd = gd;
-            kwadryka.iloscTrojkatowWPasmie = 2 * iloscSekcji;
+            kwadryka.iloscWerteksowWPasmie = 2 * iloscSekcji;
             VertexPositionNormalTextureTangentBinormal[] tablicaWerteksow =
                 BudujTabliceWerteksowScietegoStozka(promienDolny, promienGorny, polozeniePodstawy, wysokosc, iloscSekcji, kolor);
             kwadryka.ZbudujBuforWerteksow(tablicaWerteksow);
@@ -156,10 +156,10 @@ namespace MojaPierwszaGraXNA
             Kwadryka kwadryka = new Kwadryka();
             kwadryka.gd = gd;
             kwadryka.typKwadryki = TypKwadryki.Sfera;
-            kwadryka.iloscTrojkatowWPasmie = 2 * iloscSekcjiNaRownoleznikach;
+            kwadryka.iloscWerteksowWPasmie = 2 * iloscSekcjiNaRownoleznikach;
             kwadryka.iloscPasm = iloscSekcjiNaPoludnikach;
             List<VertexPositionNormalTextureTangentBinormal> tablicaWerteksow =
-                new List<VertexPositionNormalTextureTangentBinormal>(kwadryka.iloscPasm * kwadryka.iloscTrojkatowWPasmie * 2);
+                new List<VertexPositionNormalTextureTangentBinormal>(kwadryka.iloscPasm * kwadryka.iloscWerteksowWPasmie * 2);
 
             //z = r*cos(beta), r = r*sin(beta), beta € [0, pi]
             double skok_szerokosci = Math.PI / iloscSekcjiNaPoludnikach;
@@ -238,9 +238,9 @@ namespace MojaPierwszaGraXNA
         {
             get { return buforWerteksow; }
         }
-        public int IloscTrojkatowWPasmie
+        public int IloscWerteksowWPasmie
         {
-            get { return iloscTrojkatowWPasmie; }
+            get { return iloscWerteksowWPasmie; }
         }
         public int IloscPasm
         {
@@ -259,7 +259,7 @@ namespace MojaPierwszaGraXNA
                 gd.SetVertexBuffer(buforWerteksow);
                 // pas o n werteksach rysowany jako triangle strip składa się z n - 2 trójkątów
                 for (int i = 0; i < iloscPasm; i++)
-                    gd.DrawPrimitives(PrimitiveType.TriangleStrip, i * iloscTrojkatowWPasmie, iloscTrojkatowWPasmie - 2);
+                    gd.DrawPrimitives(PrimitiveType.TriangleStrip, i * iloscWerteksowWPasmie, iloscWerteksowWPasmie - 2);
             }
         }
     }
