@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -200,7 +199,7 @@ namespace MojaPierwszaGraXNA
                 // builder's 0/1.
                 for (int j = 0; j < iloscSekcjiNaRownoleznikach; j++)
                 {
-                    double dlugosc = (double)j * skok_dlugosci;
+                    double dlugosc = j * skok_dlugosci;
                     pas_tablicaWerteksow[2 * j].TextureCoordinate = new Vector2
                         (
                             (float) dlugosc / (float) (2 * Math.PI),
@@ -225,7 +224,7 @@ namespace MojaPierwszaGraXNA
         {
             // WriteOnly: the data is uploaded once here and not read back from the buffer.
             buforWerteksow = new VertexBuffer(gd, VertexPositionNormalTextureTangentBinormal.VertexDeclaration,
-                tablicaWerteksow.Count<VertexPositionNormalTextureTangentBinormal>(),
+                tablicaWerteksow.Length,
                 BufferUsage.WriteOnly);
             buforWerteksow.SetData(tablicaWerteksow);
         }
